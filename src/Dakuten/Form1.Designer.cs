@@ -82,6 +82,8 @@ namespace Dakuten
 
         private static string ReplaceDakutenAndHandakutenCharacters(string input)
         {
+            //結合しない濁点・半濁点（゛゜）は、合成できるかなの後ろにあるときだけ結合文字に置き換える。
+            input = System.Text.RegularExpressions.Regex.Replace(input, "([\u3041-\u30FF])([゛゜])", m => { string composed = (m.Groups[1].Value + (m.Groups[2].Value == "゛" ? "\u3099" : "\u309A")).Normalize(System.Text.NormalizationForm.FormC); return composed.Length == 1 ? composed : m.Value; });
             return input.Normalize(System.Text.NormalizationForm.FormC);
         }
 
@@ -100,7 +102,7 @@ namespace Dakuten
             if (cdet.Charset != null)
             {
                 System.Text.Encoding encoding = System.Text.Encoding.GetEncoding(cdet.Charset);
-                return encoding.GetString(fileBytes);
+                return encoding.GetString(fileBytes).TrimStart('\uFEFF');//GetStringはBOMを残すので取り除く。
             }
 
             throw new Exception("文字コードを判定できませんでした。");

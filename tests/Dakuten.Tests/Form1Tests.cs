@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using Xunit;
@@ -42,6 +43,7 @@ namespace Dakuten.Tests
         public void ReplaceComposesDakutenAndHandakuten()
         {
             Assert.Equal("がパ", Call(null, "ReplaceDakutenAndHandakutenCharacters", "か\u3099ハ\u309A"));
+            Assert.Equal("がパ「゛」あ゜", Call(null, "ReplaceDakutenAndHandakutenCharacters", "か゛ハ゜「゛」あ゜"));
         }
 
         [Fact]
@@ -50,6 +52,7 @@ namespace Dakuten.Tests
             string text = "濁点や半濁点が分離した文字はこのファイルに含まれていません。ガギグゲゴパピプペポ";
             Assert.Equal(text, ReadFile(Encoding.GetEncoding("shift_jis").GetBytes(text)));
             Assert.Equal(text, ReadFile(Encoding.UTF8.GetBytes(text)));
+            Assert.Equal(text, ReadFile(Encoding.UTF8.GetPreamble().Concat(Encoding.UTF8.GetBytes(text)).ToArray()));
         }
 
         [Fact]
