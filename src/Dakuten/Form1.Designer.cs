@@ -46,15 +46,15 @@ namespace Dakuten
         {
             try
             {
-                string text_shift_jis = ReadFileWithEncoding(file_path);
+                string input_text = ReadFileWithEncoding(file_path);
 
                 //結合文字があるか。
-                if (System.Text.RegularExpressions.Regex.IsMatch(text_shift_jis, "[\u3099\u309A]|(.)゛|(.)゜"))
+                if (System.Text.RegularExpressions.Regex.IsMatch(input_text, "[\u3099\u309A]|(.)゛|(.)゜"))
                 {
                     var result = MessageBox.Show(this, "このファイルには濁点または半濁点が分離した文字が含まれています。\n処理を実行しますか？", Application.ProductName, MessageBoxButtons.YesNo, MessageBoxIcon.Question);
                     if (result == DialogResult.Yes)
                     {
-                        string output_text = Form1.ReplaceDakutenAndHandakutenCharacters(text_shift_jis);
+                        string output_text = Form1.ReplaceDakutenAndHandakutenCharacters(input_text);
 
                         System.IO.File.WriteAllText(file_path, output_text, new UTF8Encoding(encoderShouldEmitUTF8Identifier: false));//ついでにBOMなしのUTF-8で保存する。
                     }
